@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using System.Collections.Generic;
 using System.IO;
 using System;
-using StardewValley.Characters;
 using System.Xml.Serialization;
 using StardewModdingAPI.Events;
 
