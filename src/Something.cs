@@ -148,9 +148,9 @@ namespace DiffFileLoading
                 }
 
             }
-            // This final Close runs on the last stream opened above. If no file was opened at all,
-            // stream is still null here.
-            stream.Close();
+            // Every stream opened above is already closed. If no file was opened at all, stream is
+            // still null here.
+            stream?.Close();
         }
 
         FileStream stream;
