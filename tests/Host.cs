@@ -5,6 +5,7 @@ using System.IO;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Microsoft.Xna.Framework.Graphics;
+using Newtonsoft.Json.Linq;
 using StardewValley;
 using StardewModdingAPI;
 using StardewModdingAPI.Events;
@@ -116,6 +117,8 @@ namespace DiffFileLoading.Tests
         }
 
         public NPC Npc(string name) => world[name];
+
+        public JObject Config() => JObject.Parse(File.ReadAllText(Path.Combine(Folder, "config.json")));
 
         /// <summary>
         /// The position, in Directory.GetFiles order, of the images that the villager wears. The

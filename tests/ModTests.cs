@@ -9,18 +9,13 @@ namespace DiffFileLoading.Tests
 {
     public class JobTests
     {
-        private static int[] Saved(Host host, string key)
-        {
-            return JObject.Parse(File.ReadAllText(Path.Combine(host.Folder, "config.json")))[key].ToObject<int[]>();
-        }
-
         [Fact]
         public void StartReadsTheSettingsAndWritesEveryKeyBack()
         {
             using Host host = new Host();
             host.Start("{\"configAlex\":[2,1,5],\"loopAlex\":false}");
 
-            JObject written = JObject.Parse(File.ReadAllText(Path.Combine(host.Folder, "config.json")));
+            JObject written = host.Config();
             Assert.Equal(new[] { 2, 1, 5 }, written["configAlex"].ToObject<int[]>());
             Assert.False((bool)written["loopAlex"]);
             foreach (PropertyInfo property in typeof(FileLoadingConfig).GetProperties())
@@ -59,9 +54,9 @@ namespace DiffFileLoading.Tests
             host.Start("{\"configAlex\":[1,0,0]}", "Alex");
 
             host.Days(4);
-            Assert.Equal(new[] { 1, 0, 0 }, Saved(host, "configAlex"));
+            Assert.Equal(new[] { 1, 0, 0 }, host.Config()["configAlex"].ToObject<int[]>());
             SaveEvents.RaiseAfterSave();
-            Assert.Equal(new[] { 1, 1, 1 }, Saved(host, "configAlex"));
+            Assert.Equal(new[] { 1, 1, 1 }, host.Config()["configAlex"].ToObject<int[]>());
         }
     }
 
