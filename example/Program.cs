@@ -61,7 +61,7 @@ namespace DiffFileLoading.Example
             if (npc.sprite == null)
                 return npc.name + ": no images yet";
             return $"{npc.name}: sprite {npc.sprite.Texture.Width}x{npc.sprite.Texture.Height} frame {npc.sprite.currentFrame}, "
-                + $"portrait {npc.Portrait.Width}x{npc.Portrait.Height}";
+                + (npc.Portrait == null ? "no portrait yet" : $"portrait {npc.Portrait.Width}x{npc.Portrait.Height}");
         }
     }
 }

@@ -431,17 +431,20 @@ namespace DiffFileLoading
             shipLevel = Game1.player.getFriendshipHeartLevelForNPC(name);
         }
         /// <summary>
-        /// currentIndex must stay below the number of loaded sprites and portraits. If a resident
-        /// has fewer portrait files than sprite files, this index can go past the end of portraits.
+        /// Where currentIndex has no loaded sprite or portrait, as with fewer portrait files than
+        /// sprite files, an empty folder or a saved index past the file count, that image is left
+        /// as it was.
         /// </summary>
         public void setImage(NPC npc)
         {
-            npc.sprite = sprites[currentIndex];
-            npc.Portrait = portraits[currentIndex];
+            if (currentIndex < sprites.Length)
+                npc.sprite = sprites[currentIndex];
+            if (currentIndex < portraits.Length)
+                npc.Portrait = portraits[currentIndex];
         }
         /// <summary>
-        /// The counter resets on every change. With looping turned off, the index steps back once
-        /// it reaches the end, so it stays on the last sprite.
+        /// The counter resets on every change. With looping turned off, an index that reaches or
+        /// passes the end goes to the last sprite and stays there.
         /// </summary>
         public void incrementIndex()
         {
@@ -458,7 +461,7 @@ namespace DiffFileLoading
                         currentIndex = 0;
                     }
                     else
-                        currentIndex--;
+                        currentIndex = Math.Max(pathSprites.Length - 1, 0);
                 }
             }
         }

@@ -125,5 +125,21 @@ namespace DiffFileLoading.Tests
             Assert.Equal(1, host.Worn("Alex"));
             Assert.Equal(0, host.Worn("Penny"));
         }
+
+        [Fact]
+        public void AnIndexWithoutImagesLeavesThemAndWithoutLoopingGoesToTheLast()
+        {
+            using Host host = new Host();
+            host.Images("Alex", 2);
+            File.Delete(Path.Combine(host.Folder, "Portraits", "Alex", "1.png"));
+            host.Images("George", 0);
+            host.Images("Sam", 2);
+            host.Start("{\"configSam\":[0,5,0],\"loopSam\":false,\"loopGeorge\":false}", "Alex", "George", "Sam");
+
+            host.Days(2);
+            Assert.Equal(16, host.Npc("Alex").Portrait.Width);
+            Assert.Null(host.Npc("George").sprite);
+            Assert.Equal(1, host.Worn("Sam"));
+        }
     }
 }
