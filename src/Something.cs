@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using System.Collections.Generic;
 using System.IO;
 using System;
-using System.Xml.Serialization;
 using StardewModdingAPI.Events;
 
 namespace DiffFileLoading
@@ -137,7 +136,7 @@ namespace DiffFileLoading
                     stream = new FileStream(character.pathSprites[i], FileMode.Open);
                     // Each sprite frame is 16 by 32 pixels and starts on the resident's configured
                     // frame.
-                    character.sprites[i] = new AnimatedSprite(Texture2D.FromStream(Game1.graphics.GraphicsDevice, stream), character.currentFrame, 16, 32); ;
+                    character.sprites[i] = new AnimatedSprite(Texture2D.FromStream(Game1.graphics.GraphicsDevice, stream), character.currentFrame, 16, 32);
                     stream.Close();
                 }
                 for (int i = 0; i < character.pathPortraits.Length; i++)
