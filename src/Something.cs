@@ -399,7 +399,7 @@ namespace DiffFileLoading
         //4: The file will change every 112 days.
         //5: The file will change whenever their relationship hearts go up.
         //6: The file will change every 2 times their relationship hearts are changed.
-        public int occurenceInt;
+        public int scheduleCode;
         public string[] pathSprites;
         public string[] pathPortraits;
         public AnimatedSprite[] sprites;
@@ -409,13 +409,13 @@ namespace DiffFileLoading
         int shipLevel;
         bool isLooping;
 
-        public NPCImageInfo(string name, int currentFrame, int[] occurenceInt, bool looping)
+        public NPCImageInfo(string name, int currentFrame, int[] savedInfo, bool looping)
         {
             this.name = name;
             this.currentFrame = currentFrame;
-            this.occurenceInt = occurenceInt[0];
-            this.currentIndex = occurenceInt[1];
-            this.checkNum = occurenceInt[2];
+            this.scheduleCode = savedInfo[0];
+            this.currentIndex = savedInfo[1];
+            this.checkNum = savedInfo[2];
             this.isLooping = looping;
         }
 
@@ -472,7 +472,7 @@ namespace DiffFileLoading
         /// </summary>
         public bool checkChange()
         {
-            switch (occurenceInt)
+            switch (scheduleCode)
             {
                 case 0:
                     return true;
@@ -539,7 +539,7 @@ namespace DiffFileLoading
         /// </summary>
         public int[] returnIntInfo()
         {
-            int[] intInfo = { occurenceInt, currentIndex, checkNum };
+            int[] intInfo = { scheduleCode, currentIndex, checkNum };
             return intInfo;
         }
     
