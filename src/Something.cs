@@ -406,7 +406,7 @@ namespace DiffFileLoading
         public Texture2D[] portraits;
         public int currentIndex;
         public int checkNum;
-        int shipLevel;
+        int heartLevel;
         bool isLooping;
 
         public NPCImageInfo(string name, int currentFrame, int[] savedInfo, bool looping)
@@ -427,7 +427,7 @@ namespace DiffFileLoading
         {
             sprites = new AnimatedSprite[pathSprites.Length];
             portraits = new Texture2D[pathPortraits.Length];
-            shipLevel = Game1.player.getFriendshipHeartLevelForNPC(name);
+            heartLevel = Game1.player.getFriendshipHeartLevelForNPC(name);
         }
         /// <summary>
         /// Where currentIndex has no loaded sprite or portrait, as with fewer portrait files than
@@ -525,9 +525,9 @@ namespace DiffFileLoading
         /// </summary>
         public bool hasRelationshipChanged()
         {
-            if (shipLevel < Game1.player.getFriendshipHeartLevelForNPC(name))
+            if (heartLevel < Game1.player.getFriendshipHeartLevelForNPC(name))
             {
-                shipLevel = Game1.player.getFriendshipHeartLevelForNPC(name);
+                heartLevel = Game1.player.getFriendshipHeartLevelForNPC(name);
                 return true;
             }
             else
