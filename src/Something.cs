@@ -539,8 +539,7 @@ namespace DiffFileLoading
         /// </summary>
         public int[] returnIntInfo()
         {
-            int[] intInfo = { scheduleCode, currentIndex, checkNum };
-            return intInfo;
+            return new int[] { scheduleCode, currentIndex, checkNum };
         }
     
     }
